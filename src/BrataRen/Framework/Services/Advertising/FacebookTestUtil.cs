@@ -1,0 +1,16 @@
+using UnityEngine;
+
+namespace BrataRen.Framework.Services.Advertising
+{
+    public class FacebookTestUtil
+    {
+        public FacebookTestUtil ()
+        {
+        }
+
+        public static void ToggleFacebookTestMode() {
+            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.brataren.framework.ads.FacebookUtil");
+            unityPlayer.CallStatic("toogleTestMode");
+        }
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+using BrataRen.Framework.Core;
+using Newtonsoft.Json;
+
+namespace BrataRen.Framework.Services.DataPolicy
+{
+	public class GetLanguageContentRequest : GGBaseAPIRequest
+	{
+		[JsonProperty(PropertyName = "language")]
+		public String Language;
+
+		[JsonProperty(PropertyName = "hash")]
+		public String Hash;
+
+		public GetLanguageContentRequest ()
+		{
+
+		}
+
+		public override bool Validate ()
+		{
+			return base.Validate () && !string.IsNullOrEmpty (Language);
+		}
+	}
+}
