@@ -48,7 +48,7 @@ namespace GameHost
 			Application.systemLanguage = language;
 			Screen.width = width;
 			Screen.height = height;
-			UnityEngine.Networking.UnityWebRequest.HostMap["gdpr-api.example"] = GdprApi.GdprApiServer.Start();
+			UnityEngine.Networking.UnityWebRequest.HostMap["gdpr-api.example"] = GdprApi.GdprApiServer.Start(0, Assets.Scripts.Game.ContextInitializer.GDPR_HASH_SECRET_CODE);
 
 			Scene.Load();
 			Host.Frame();

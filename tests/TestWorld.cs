@@ -21,7 +21,7 @@ public static class TestWorld
 	public static string Play(string commands, string dataDir = null, params string[] options)
 	{
 		var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
-		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "game.dll"));
+		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "GameHost.dll"));
 		foreach (string o in new[] { "--data", dataDir ?? NewDataDir() }.Concat(options)) start.ArgumentList.Add(o);
 		using (Process p = Process.Start(start))
 		{
