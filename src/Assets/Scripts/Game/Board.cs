@@ -363,10 +363,14 @@ namespace Assets.Scripts.Game
 
         public void ShowBanner()
         {
+            bannerShowRequested = true;
+            GameServices.GetAdvertising().ShowBanner();
         }
 
         private void ShowBannerCrossPromo()
         {
+            GameServices.CrossPromo.ShowBannerCrossPromo();
+            bannerCrossPromoChangeToken = LeanTween.delayedCall(10f, GameServices.CrossPromo.ShowBannerCrossPromo).setRepeat(-1).setOnCompleteOnRepeat(true);
         }
 
         private void HideBanner()

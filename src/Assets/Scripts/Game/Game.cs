@@ -51,6 +51,7 @@ namespace Assets.Scripts.Game
 
             //setup project contexr
             ContextInitializer.Initialize();
+            EventDispatcher.AddEventListener("gdpr-consent-change", OnGDPRConsentChange);
 
             // Config and the rest of startup run only after services are ready, so nothing may
             // touch GameServices before this callback fires.
