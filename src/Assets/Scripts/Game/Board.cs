@@ -714,6 +714,9 @@ namespace Assets.Scripts.Game
         public void Destroy()
         {
             EventDispatcher.RemoveEventListener("gdpr-boot-complete", continueInitAfterGDPRServiceBootComplete);
+            UIBridge.RemoveListener(UIEvent.BackClicked, UpdateScoreDBWhenBackClicked);
+            UIBridge.RemoveListener(UIEvent.PauseClicked, OnPauseClicked);
+            UIBridge.RemoveListener(UIEvent.PauseMenuDismissed, OnPauseMenuDismissed);
 
             GameServices.GetAdvertising().RemoveListener(AdEvent.BANNER_SHOWN, HandleBannerShown);
             GameServices.GetAdvertising().RemoveListener(AdEvent.BANNER_FAILED, HandleBannerFailed);
