@@ -28,7 +28,7 @@ namespace UnityEngine.Networking
 		public override bool isDone { get { return request.isDone; } }
 	}
 
-	public partial class UnityWebRequest : IDisposable
+	public partial class UnityWebRequest
 	{
 		public static readonly Dictionary<string, string> HostMap = new Dictionary<string, string>();
 		private static readonly HttpClient client = new HttpClient();
@@ -107,7 +107,5 @@ namespace UnityEngine.Networking
 			lock (pending) { tasks = pending.ToArray(); pending.Clear(); }
 			if (tasks.Length > 0) Task.WaitAll(tasks);
 		}
-
-		public void Dispose() { }
 	}
 }

@@ -26,20 +26,17 @@ namespace UnityEngine
 
 		public static void Destroy(Object o) { if (o != null) Host.QueueDestroy(o); }
 
-		public static T Instantiate<T>(T original) where T : Object { return Instantiate(original, null); }
+		public static T Instantiate<T>(T original) where T : Object
+		{
+			GameObject clone = Host.Clone(Host.GameObjectOf(original));
+			return original is Component c ? (T)(Object)clone.GetComponent(c.GetType()) : (T)(Object)clone;
+		}
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
 		{
-			T copy = Instantiate(original, null);
+			T copy = Instantiate(original);
 			Host.GameObjectOf(copy).transform.position = position;
 			return copy;
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			GameObject source = Host.GameObjectOf(original);
-			GameObject clone = Host.Clone(source, parent);
-			return original is Component c ? (T)(Object)clone.GetComponent(c.GetType()) : (T)(Object)clone;
 		}
 
 		public static T FindObjectOfType<T>() where T : Object
@@ -119,28 +116,13 @@ namespace UnityEngine
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 	}
 
-	public partial class Behaviour : Component
-	{
-		private bool _enabled = true;
-		public bool enabled
-		{
-			get { return _enabled; }
-			set
-			{
-				if (_enabled == value) return;
-				_enabled = value;
-				if (this is MonoBehaviour m && gameObject.activeInHierarchy && m.awoken) Host.Send(m, value ? "OnEnable" : "OnDisable");
-			}
-		}
-	}
+	public partial class Behaviour : Component { }
 
 	public partial class MonoBehaviour : Behaviour
 	{
 		internal bool awoken, started;
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Host.StartCoroutine(this, routine); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
-		public void StopAllCoroutines() { Host.StopCoroutines(this); }
 	}
 
 	public partial class Transform : Component, IEnumerable

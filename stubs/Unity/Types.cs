@@ -14,7 +14,6 @@ namespace UnityEngine
 	{
 		public float x, y;
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
-		public static Vector2 zero { get { return new Vector2(0, 0); } }
 		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
 		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 		public override string ToString() { return ((Vector3)this).ToString(); }
@@ -27,7 +26,6 @@ namespace UnityEngine
 		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
 		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
-		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 		public static Vector3 Scale(Vector3 a, Vector3 b) { return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z); }
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
@@ -53,12 +51,7 @@ namespace UnityEngine
 		public float r, g, b, a;
 		public Color(float r, float g, float b, float a = 1f) { this.r = r; this.g = g; this.b = b; this.a = a; }
 		public static Color white { get { return new Color(1, 1, 1); } }
-		public static Color black { get { return new Color(0, 0, 0); } }
-		public static Color clear { get { return new Color(0, 0, 0, 0); } }
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f); } }
-		public static Color red { get { return new Color(1, 0, 0); } }
-		public static Color green { get { return new Color(0, 1, 0); } }
-		public static Color blue { get { return new Color(0, 0, 1); } }
 		public static Color yellow { get { return new Color(1, 0.92f, 0.016f); } }
 		public static bool operator ==(Color x, Color y) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
 		public static bool operator !=(Color x, Color y) { return !(x == y); }
@@ -74,14 +67,7 @@ namespace UnityEngine
 		public static float Min(float a, float b) { return Math.Min(a, b); }
 		public static int Min(int a, int b) { return Math.Min(a, b); }
 		public static float Abs(float f) { return Math.Abs(f); }
-		public static float Clamp(float v, float min, float max) { return Math.Max(min, Math.Min(max, v)); }
-		public static int Clamp(int v, int min, int max) { return Math.Max(min, Math.Min(max, v)); }
-		public static float Clamp01(float v) { return Clamp(v, 0, 1); }
-		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static int RoundToInt(float f) { return (int)Math.Round(f, MidpointRounding.ToEven); }
-		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
 	}
 
 	public static partial class Debug
@@ -89,7 +75,6 @@ namespace UnityEngine
 		public static void Log(object message) { Console.WriteLine(message); }
 		public static void LogWarning(object message) { Console.WriteLine("[Warning] " + message); }
 		public static void LogError(object message) { Console.WriteLine("[Error] " + message); }
-		public static void LogException(Exception e) { Host.Report(e); }
 	}
 
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
@@ -132,17 +117,17 @@ namespace UnityEngine
 
 	public static partial class Time
 	{
-		public static float time, deltaTime, unscaledTime, unscaledDeltaTime, timeScale = 1f;
+		public static float time, unscaledTime, timeScale = 1f;
 		public static int frameCount;
 		public static float realtimeSinceStartup { get { return unscaledTime; } }
 
-		internal static void Reset() { time = deltaTime = unscaledTime = unscaledDeltaTime = 0; timeScale = 1; frameCount = 0; }
+		internal static void Reset() { time = unscaledTime = 0; timeScale = 1; frameCount = 0; }
 
 		internal static void Step(float dt)
 		{
 			frameCount++;
-			unscaledDeltaTime = dt; unscaledTime += dt;
-			deltaTime = dt * timeScale; time += deltaTime;
+			unscaledTime += dt;
+			time += dt * timeScale;
 		}
 	}
 
@@ -150,13 +135,12 @@ namespace UnityEngine
 	{
 		public static bool multiTouchEnabled = true;
 		public static Vector3 mousePosition;
-		private static bool held, down, up;
+		private static bool down, up;
 
 		public static bool GetMouseButtonDown(int button) { return button == 0 && down; }
-		public static bool GetMouseButton(int button) { return button == 0 && held; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && up; }
 
-		internal static void Reset() { held = down = up = false; mousePosition = Vector3.zero; }
+		internal static void Reset() { down = up = false; mousePosition = Vector3.zero; }
 
 		// kind: 0 press, 1 move, 2 release, anything else: no change this frame.
 		internal static void NextFrame((int kind, Vector3 pos)? e)
@@ -164,12 +148,12 @@ namespace UnityEngine
 			down = up = false;
 			if (e == null || e.Value.kind > 2) return;
 			mousePosition = e.Value.pos;
-			if (e.Value.kind == 0) down = held = true;
-			if (e.Value.kind == 2) { up = true; held = false; }
+			down = e.Value.kind == 0;
+			up = e.Value.kind == 2;
 		}
 	}
 
-	public partial class Camera : Behaviour
+	public partial class Camera : Component
 	{
 		public Color backgroundColor = new Color(0.19f, 0.3f, 0.47f);
 		public float orthographicSize = 5f;
@@ -196,11 +180,10 @@ namespace UnityEngine
 
 	public partial class Sprite : Object { }
 
-	public partial class SpriteRenderer : Behaviour
+	public partial class SpriteRenderer : Component
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public int sortingOrder;
 	}
 
 	public partial class TextAsset : Object
@@ -217,7 +200,7 @@ namespace UnityEngine
 	public static partial class Resources
 	{
 		internal static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
-		public static string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
+		private static readonly string Root = Path.Combine(AppContext.BaseDirectory, "Resources");
 
 		public static T Load<T>(string path) where T : Object { return Load(path) as T; }
 
@@ -311,5 +294,5 @@ namespace UnityEngine.SceneManagement
 
 namespace UnityEngine.EventSystems
 {
-	public partial class EventSystem : Behaviour { }
+	public partial class EventSystem : Component { }
 }

@@ -33,47 +33,26 @@ namespace UnityEngine.UI
 {
 	using UnityEngine.Events;
 
-	public partial class Text : Behaviour
+	public partial class Text : Component
 	{
 		public string text;
-		public Color color = Color.black;
 		/// <summary>Stand-in addition: a tap on a &lt;link="id"&gt; inside the text.</summary>
 		public UnityEvent<string> onLinkClicked = new UnityEvent<string>();
 	}
 
-	public partial class Image : Behaviour
+	public partial class Button : Component
 	{
-		public Color color = Color.white;
-		public Sprite sprite;
-	}
-
-	public partial class Button : Behaviour
-	{
-		public bool interactable = true;
 		public UnityEvent onClick = new UnityEvent();
 	}
 
-	public partial class InputField : Behaviour
+	public partial class InputField : Component
 	{
 		public string text = "";
-		public UnityEvent<string> onValueChanged = new UnityEvent<string>();
-		public UnityEvent<string> onEndEdit = new UnityEvent<string>();
 	}
 
-	public partial class Toggle : Behaviour
-	{
-		private bool on;
-		public UnityEvent<bool> onValueChanged = new UnityEvent<bool>();
-		public bool isOn
-		{
-			get { return on; }
-			set { if (on == value) return; on = value; onValueChanged.Invoke(value); }
-		}
-	}
+	public partial class Canvas : Component { }
 
-	public partial class Canvas : Behaviour { }
-
-	public partial class CanvasScaler : Behaviour
+	public partial class CanvasScaler : Component
 	{
 		public Vector2 referenceResolution = new Vector2(800, 600);
 	}

@@ -20,14 +20,6 @@ namespace BrataRen.Framework.Services
             listeners[i_key].Add(i_listener);
         }
 
-        public void RemoveListener(object i_key, Action<T> i_listener)
-        {
-            if (listeners.ContainsKey(i_key))
-            {
-                listeners[i_key].Remove(i_listener);
-            }
-        }
-
         public void FireListeners(object i_key, T i_value)
         {
             if (listeners.ContainsKey(i_key))
