@@ -25,7 +25,6 @@ namespace BrataRen.Framework.Services
         private static List<object> services = new List<object>();
 
         private static IPersistencyService db;
-        private static IUserService user;
         private static IAnalyticsService analytics;
         private static StarService starService;
         private static ThemeService themeService;
@@ -44,7 +43,7 @@ namespace BrataRen.Framework.Services
             services = new List<object>
             {
                 (db = new PersistencyService(new IDataStoreAdapter[] { new FileDataStoreAdapter() })),
-                (user = new UserService()),
+                new UserService(),
                 (analytics = new AnalyticsService()),
                 (starService = new StarService()),
                 (themeService = new ThemeService()),
@@ -82,7 +81,7 @@ namespace BrataRen.Framework.Services
                 service.Destroy();
             }
             services = new List<object>();
-            db = null; user = null; analytics = null; starService = null; themeService = null; gameConfig = null; highScore = null;
+            db = null; analytics = null; starService = null; themeService = null; gameConfig = null; highScore = null;
             gameSettings = null; challenge = null; advertising = null; audio = null; leaderboard = null; crossPromo = null; dataPolicy = null;
         }
 
@@ -116,8 +115,6 @@ namespace BrataRen.Framework.Services
         }
 
         public static IPersistencyService GetDB() { return db; }
-
-        public static IUserService GetUser() { return user; }
 
         public static IAnalyticsService GetAnalytics() { return analytics; }
 
