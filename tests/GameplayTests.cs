@@ -20,9 +20,8 @@ public class GameplayTests
 {
     private const string FILLED = "color=(1,0.92,0.02,1)";
     private static readonly float Step = Grid.Step;
-    // Rows 0-3 full but their diagonal cell, rows 4-7 a checkerboard: over half filled, no line, no
-    // room for five in a row until flipped.
-    private static readonly Func<int, int, bool> Crowded = (r, c) => r < 4 ? r != c : (r + c) % 2 == 0;
+    // A checkerboard: half filled, no line, and no room for the 3x3 piece before or after the flip.
+    private static readonly Func<int, int, bool> Crowded = (r, c) => (r + c) % 2 == 0;
 
     private static BlockType[][] Cells(Func<int, int, bool> filled)
     {
@@ -195,19 +194,19 @@ public class GameplayTests
     [Fact]
     public void RewardedContinueFlipsTheBoardOnceAndDeclineEndsTheGame()
     {
-        string dir = Save(null, Crowded, 300, "1", "11111", null);
+        string dir = Save(null, Crowded, 300, "1", "111|111|111", null);
         string watched = Play(dir, "wait 2", Drag(0, 4, 1), "wait 1", "screen", "click WatchButton", "wait 10", "screen");
         Assert.Contains("rewarded_funnel score=301", watched);
         Assert.Contains("WatchButton", watched.Split("> screen")[1]);
-        Assert.Equal(64 - 45, Filled(Boards(watched)[1]));
+        Assert.Equal(64 - 33, Filled(Boards(watched)[1]));
         Assert.Equal(3, Pieces(Boards(watched)[1]));
         Assert.DoesNotContain("endgame", watched);
 
-        string again = Play(Save(dir, Crowded, 300, "1", "11111", null), "wait 2", Drag(0, 4, 1), "wait 8", "screen");
+        string again = Play(Save(dir, Crowded, 300, "1", "111|111|111", null), "wait 2", Drag(0, 4, 1), "wait 8", "screen");
         Assert.Contains("[Analytics] rewarded_endgame score=301", again);
         Assert.DoesNotContain("WatchButton", again);
 
-        string declined = Play(Save(null, Crowded, 300, "1", "11111", null), "wait 2", Drag(0, 4, 1), "wait 1", "click NoThanksButton", "wait 8", "screen", "click GameOverPlayButton");
+        string declined = Play(Save(null, Crowded, 300, "1", "111|111|111", null), "wait 2", Drag(0, 4, 1), "wait 1", "click NoThanksButton", "wait 8", "screen", "click GameOverPlayButton");
         Assert.Contains("[Analytics] endgame score=301", declined);
         Assert.Contains("GameOverScoreText (0, 0) text=\"301\"", declined);
         Assert.Contains("start type=newg", declined);

@@ -832,9 +832,9 @@ namespace Assets.Scripts.Game
 		public void FlipAnimationEnd()
 		{
 			isFlipAnimationPlaying = false;
+		    _pieceTray.Reset(true,_grid);
 			UpdateBoard();
 		    _messageBus.Publish(new Event(Topic.GameContinue, this, null));
-		    _pieceTray.Reset(true,_grid);
 		}
 
 		public void FlipAnimation()
