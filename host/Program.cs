@@ -30,6 +30,7 @@ namespace GameHost
 		{
 			string data = null, locale = null;
 			var language = SystemLanguage.English;
+			var net = NetworkReachability.ReachableViaLocalAreaNetwork;
 			int width = 1080, height = 1920;
 			for (int i = 0; i + 1 < args.Length; i += 2)
 			{
@@ -40,12 +41,14 @@ namespace GameHost
 					case "--locale": locale = args[i + 1]; break;
 					case "--screen": width = int.Parse(args[i + 1].Split('x')[0]); height = int.Parse(args[i + 1].Split('x')[1]); break;
 					case "--realtime": Host.RealTime = args[i + 1] == "on"; break;
+					case "--net": net = Reachability(args[i + 1]); break;
 					default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
 				}
 			}
 			if (locale != null) SetLocale(locale);
 			Host.Reset(data);
 			Application.systemLanguage = language;
+			Application.internetReachability = net;
 			Screen.width = width;
 			Screen.height = height;
 			UnityEngine.Networking.UnityWebRequest.HostMap["gdpr-api.example"] = GdprApi.GdprApiServer.Start(0, Assets.Scripts.Game.ContextInitializer.GDPR_HASH_SECRET_CODE);
@@ -85,12 +88,17 @@ namespace GameHost
 				case "resume": Host.Pause(false); break;
 				case "blur": Host.Focus(false); break;
 				case "focus": Host.Focus(true); break;
-				case "net": Application.internetReachability = w[1] == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; break;
+				case "net": Application.internetReachability = Reachability(w[1]); break;
 				case "locale": SetLocale(w[1]); break;
 				default: return false;
 			}
 			Host.Frame();
 			return ok;
+		}
+
+		private static NetworkReachability Reachability(string onOff)
+		{
+			return onOff == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
 		}
 
 		private static void SetLocale(string locale)

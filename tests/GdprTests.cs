@@ -133,12 +133,17 @@ public class GdprTests
 			Host.Run(0.5f);
 			Assert.True(Host.Click("ErrorOkButton"));
 
-			Host.Click("PrivacyButton");
-			Host.Click("ShowMyDataButton");
-			Host.Run(0.1f);
-			Host.Type("EmailInput", "");
-			Host.Click("EnterCodeButton");
-			Host.Run(0.5f);
+			// ENTER CODE with an empty field asks the API for the stored email.
+			Action enterCodeForStoredEmail = () =>
+			{
+				Host.Click("PrivacyButton");
+				Host.Click("ShowMyDataButton");
+				Host.Run(0.1f);
+				Host.Type("EmailInput", "");
+				Host.Click("EnterCodeButton");
+				Host.Run(0.5f);
+			};
+			enterCodeForStoredEmail();
 			Assert.Equal("me@example.com", Text("ConfirmationEmail"));
 			Host.Click("RequestNewCodeButton");
 			Host.Run(0.1f);
@@ -149,6 +154,12 @@ public class GdprTests
 			Host.Click("CodeSubmitButton");
 			Host.Run(0.5f);
 			Assert.Equal("Success", Text("SuccessTitle"));
+
+			// Once verified, that gives Success, not the code again.
+			Host.Click("SuccessOkButton");
+			enterCodeForStoredEmail();
+			Assert.NotNull(Host.Find("SuccessTitle"));
+			Assert.Null(Host.Find("ConfirmationEmail"));
 		});
 	}
 

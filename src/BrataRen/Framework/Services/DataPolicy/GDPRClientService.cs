@@ -704,6 +704,7 @@ namespace BrataRen.Framework.Services.DataPolicy
           {
             dialogController.ShowDialog(GDPRDialogController.DialogType.Success);
             dialogController.HideLoading();
+            return;
           }
 
           dialogController.ShowDialog(GDPRDialogController.DialogType.Confirmation, new Dictionary<DialogOptions, object> {
