@@ -120,6 +120,18 @@ public class AdsTests
     }
 
     [Fact]
+    public void BannerFailingAfterItsBoardLeftIsAskedAgainByTheNextGame()
+    {
+        BootAndPlay();
+        Host.Run(0.5f);
+        Host.Click("BackButton");
+        Host.Run(7); // the failure comes when no board listens
+        Host.Click("MenuPlayButton");
+        Host.Run(1.5f);
+        Assert.NotNull(Host.Find("CrossPromoBanner"));
+    }
+
+    [Fact]
     public void InterstitialThatNeverShowsEndsTheBoardOnceAfterTheFailsafe()
     {
         BootAndPlay();

@@ -175,8 +175,11 @@ namespace BrataRen.Framework.Services.Advertising
             Dispatch(AdEvent.BANNER_SHOWN, i_adUnitId);
         }
 
+        // A banner that failed to load was never made: the next ShowBanner creates it anew, even
+        // when no one listened to this failure.
         private void OnBannerFailed(string i_adUnitId, string i_error)
         {
+            bannerCreated = false;
             Dispatch(AdEvent.BANNER_FAILED, i_adUnitId);
         }
 
