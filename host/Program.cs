@@ -81,7 +81,7 @@ namespace GameHost
 				case "link": ok = Host.Link(w[1], w[2]); break;
 				case "drag":
 					float[] p = w.Skip(1).Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
-					Host.Drag(new Vector3(p[0], p[1]), new Vector3(p[2], p[3]));
+					ok = Host.Drag(new Vector3(p[0], p[1]), new Vector3(p[2], p[3]));
 					break;
 				case "screen": Console.Write(Host.Describe()); return true;
 				case "pause": Host.Pause(true); break;

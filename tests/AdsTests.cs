@@ -29,15 +29,19 @@ public class AdsTests
     private static void BootAndPlay()
     {
         TestWorld.Boot();
+        TestWorld.AcceptNotice();
         Host.Click("MenuPlayButton");
     }
 
     [Fact]
     public void BannerIsAskedAtGameStartAndGdprEndAndCrossPromoTakesTheFailedSlotUntilTheBoardEnds()
     {
-        string o = TestWorld.Play("wait 1\nclick MenuPlayButton\nwait 2\nscreen\nclick NoticeAcceptButton\nwait 14\nscreen\nclick BackButton\nwait 1\nscreen");
+        // A saved game resumes at once under the notice of a player who has not accepted it yet.
+        string dir = GameplayTests.Save(null, (r, c) => false, 0, "1", null, null);
+        string o = TestWorld.Play("wait 3\ndrag -3 -6.36 0 0\nscreen\nclick NoticeAcceptButton\nwait 14\nscreen\nclick BackButton\nwait 1\nscreen", dir);
         string[] screens = o.Split("> screen");
         Assert.Contains("[MoPub] create banner ''", screens[0]);
+        Assert.Contains("? drag", screens[0]); // the board under the notice takes no touch
         Assert.Contains("CrossPromoBanner (0, 0) text=\"Play Hexa Blocks\"", screens[1]);
         Assert.Contains("[MoPub] create banner ''", screens[1].Substring(screens[1].IndexOf("> click NoticeAcceptButton")));
         // The second failure showed the next creative, the 10 s change the one after.
@@ -51,7 +55,7 @@ public class AdsTests
         // The pieces are random: each slot tries several spots on the empty grid until one fits.
         var drags = from slot in new[] { -3, 0, 3 } from t in new[] { (-1.5, 0.3), (1.7, -2.9), (1.7, 0.3), (-1.5, -2.9), (0.1, -1.3) }
                     select FormattableString.Invariant($"drag {slot} -6.36 {t.Item1} {t.Item2}");
-        string o = TestWorld.Play("wait 1\nclick MenuPlayButton\nwait 2\n" + string.Join("\n", drags) + "\nwait 0.3\nscreen");
+        string o = TestWorld.Play("wait 1\nclick NoticeAcceptButton\nclick MenuPlayButton\nwait 2\n" + string.Join("\n", drags) + "\nwait 0.3\nscreen");
         Assert.Equal(1, Count(o, "[MoPub] show " + INTERSTITIAL));
         Assert.True(o.IndexOf("[MoPub] show ") > o.IndexOf("[Analytics] start"));
     }
@@ -59,11 +63,12 @@ public class AdsTests
     [Fact]
     public void BoardEndWaitsForTheInterstitialToBeClosed()
     {
-        string o = TestWorld.Play("wait 1\nclick MenuPlayButton\nwait 2\nclick BackButton\nwait 1\nscreen\nclick CloseAdButton\nwait 1\nscreen");
+        string o = TestWorld.Play("wait 1\nclick NoticeAcceptButton\nclick MenuPlayButton\nwait 2\nclick BackButton\nwait 1\nscreen\nclick PauseButton\nclick CloseAdButton\nwait 1\nscreen");
         string[] screens = o.Split("> screen");
         Assert.Contains("[Promise] Showing Interstitial.", screens[0]);
         Assert.Contains("MoPubAd (0, 0) text=\"Ad YOUR_MOBILE_INTERSTITIAL_AD_UNIT_ID\"", screens[1]);
         Assert.DoesNotContain("MenuPlayButton", screens[1]);
+        Assert.Contains("? click PauseButton", screens[1]); // the ad covers the game screen
         Assert.DoesNotContain("MoPubAd", screens[2]);
         Assert.Contains("MenuPlayButton", screens[2]);
     }
@@ -71,7 +76,7 @@ public class AdsTests
     [Fact]
     public void TabletScreenTakesTabletUnitsAndFacebookTestModeReachesTheAndroidPlugin()
     {
-        string o = TestWorld.Play("wait 1\nclick MenuPlayButton\nwait 1", null, "--screen", "1536x2048");
+        string o = TestWorld.Play("wait 1\nclick NoticeAcceptButton\nclick MenuPlayButton\nwait 1", null, "--screen", "1536x2048");
         Assert.Contains("[MoPub] request rewarded video 'YOUR_TABLET_REWARDED_AD_UNIT_ID'", o);
         Assert.Contains("[MoPub] request interstitial 'YOUR_TABLET_INTERSTITIAL_AD_UNIT_ID'", o);
 

@@ -29,7 +29,7 @@ public class GameplayTests
     }
 
     // Saves a game in the data folder (a new one when null), keeping what an earlier save there holds.
-    private static string Save(string dir, Func<int, int, bool> filled, int score, params string[] tray)
+    internal static string Save(string dir, Func<int, int, bool> filled, int score, params string[] tray)
     {
         dir = dir ?? TestWorld.NewDataDir();
         TestWorld.Services(dir);
@@ -57,7 +57,7 @@ public class GameplayTests
 
     private static string Play(string dir, params string[] commands)
     {
-        return TestWorld.Play(string.Join("\n", commands), dir);
+        return TestWorld.Play("click NoticeAcceptButton\n" + string.Join("\n", commands), dir);
     }
 
     // Each `screen` listing's cells, tray pieces and score.
@@ -79,6 +79,7 @@ public class GameplayTests
     private static Board Boot(Func<int, int, bool> filled, int score, params string[] tray)
     {
         TestWorld.Boot(Save(null, filled, score, tray));
+        TestWorld.AcceptNotice();
         return UnityEngine.Object.FindObjectOfType<Board>();
     }
 
@@ -195,7 +196,7 @@ public class GameplayTests
     public void RewardedContinueFlipsTheBoardOnceAndDeclineEndsTheGame()
     {
         string dir = Save(null, Crowded, 300, "1", "111|111|111", null);
-        string watched = Play(dir, "wait 2", Drag(0, 4, 1), "wait 1", "screen", "click WatchButton", "wait 10", "screen");
+        string watched = Play(dir, "wait 2", Drag(0, 4, 1), "wait 1", "screen", "click CloseAdButton", "click WatchButton", "wait 10", "screen");
         Assert.Contains("rewarded_funnel score=301", watched);
         Assert.Contains("WatchButton", watched.Split("> screen")[1]);
         Assert.Equal(64 - 33, Filled(Boards(watched)[1]));
@@ -206,7 +207,7 @@ public class GameplayTests
         Assert.Contains("[Analytics] rewarded_endgame score=301", again);
         Assert.DoesNotContain("WatchButton", again);
 
-        string declined = Play(Save(null, Crowded, 300, "1", "111|111|111", null), "wait 2", Drag(0, 4, 1), "wait 1", "click NoThanksButton", "wait 8", "screen", "click GameOverPlayButton");
+        string declined = Play(Save(null, Crowded, 300, "1", "111|111|111", null), "wait 2", Drag(0, 4, 1), "wait 1", "click CloseAdButton", "click NoThanksButton", "wait 8", "screen", "click GameOverPlayButton");
         Assert.Contains("[Analytics] endgame score=301", declined);
         Assert.Contains("GameOverScoreText (0, 0) text=\"301\"", declined);
         Assert.Contains("start type=newg", declined);

@@ -61,8 +61,11 @@ public class GdprTests
 	[Fact]
 	public void Job1_FirstStartAsksTermsAndInTheEeaConsentThenNothing()
 	{
-		string us = Play(null, "en_US", "wait 1;screen;click NoticeAcceptButton;wait 1");
+		string us = Play(null, "en_US", "wait 1;screen;click PrivacyButton;click PrivacyOkButton;click MenuPlayButton;click NoticeAcceptButton;wait 1");
 		Assert.Contains("By tapping ACCEPT", us);
+		// The menu under the notice takes no touch.
+		Assert.DoesNotContain("/v2/accept", us.Substring(0, us.IndexOf("> click NoticeAcceptButton")));
+		Assert.DoesNotContain("[Analytics] start", us);
 		Assert.DoesNotContain("Consent (", us);
 		Assert.Contains("/v2/accept user", us);
 

@@ -48,6 +48,13 @@ public static class TestWorld
 		Host.RunUntil(() => Game.GetInstance() != null, 5);
 	}
 
+	// The notice of a fresh install covers the game until it is accepted.
+	public static void AcceptNotice()
+	{
+		Host.RunUntil(() => Host.Find("NoticeAcceptButton") != null, 2);
+		Host.Click("NoticeAcceptButton");
+	}
+
 	private static void ClearStatics()
 	{
 		try { GameServices.Destroy(); } catch (Exception) { }

@@ -66,6 +66,8 @@ public static class MoPub
 		if (!loaded.Remove(adUnitId)) { Print("nothing loaded to show for '" + adUnitId + "'"); return; }
 		Print("show '" + adUnitId + "'");
 		var ad = new GameObject("MoPubAd");
+		ad.AddComponent<Canvas>().sortingOrder = short.MaxValue; // over everything the game draws
+		ad.AddComponent<Image>();
 		ad.AddComponent<Text>().text = "Ad " + adUnitId;
 		var close = new GameObject("CloseAdButton");
 		close.transform.SetParent(ad.transform, false);

@@ -194,7 +194,7 @@ namespace UnityEngine
 	/// <summary>
 	/// Loads from the Resources folder beside the program: a prefab (path.prefab, the plain format
 	/// below), a text asset (path.txt or path.json) or, for any other file, a blank sprite.
-	/// Prefab: one object a line, two spaces of indent per level: [-]Name [Comp1, Comp2] "text";
+	/// Prefab: one object a line, two spaces of indent per level: [-]Name [Comp1 field=value, Comp2] "text";
 	/// a leading '-' makes the object inactive; the text goes to the object's Text or InputField.
 	/// </summary>
 	public static partial class Resources
@@ -247,7 +247,15 @@ namespace UnityEngine
 					if (depth > 0) go.transform.SetParent(stack[depth - 1].transform, false); else root = go;
 					if (stack.Count > depth) stack.RemoveRange(depth, stack.Count - depth);
 					stack.Add(go);
-					foreach (string c in (comps ?? "").Split(',').Select(s => s.Trim()).Where(s => s.Length > 0)) go.AddComponent(FindType(c));
+					foreach (string[] c in (comps ?? "").Split(',').Select(s => s.Trim().Split(' ')).Where(c => c[0].Length > 0))
+					{
+						Component added = go.AddComponent(FindType(c[0]));
+						foreach (string[] kv in c.Skip(1).Select(f => f.Split('=')))
+						{
+							var field = added.GetType().GetField(kv[0]);
+							field.SetValue(added, Convert.ChangeType(kv[1], field.FieldType, CultureInfo.InvariantCulture));
+						}
+					}
 					if (text != null)
 					{
 						Text t = go.GetComponent<Text>();

@@ -46,7 +46,13 @@ namespace UnityEngine.UI
 		public string text = "";
 	}
 
-	public partial class Canvas : Component { }
+	public partial class Canvas : Component
+	{
+		public int sortingOrder;
+	}
+
+	/// <summary>Stand-in: a panel's backdrop; with no layout here it fills the screen and takes the touches it covers.</summary>
+	public partial class Image : Component { }
 
 	public partial class CanvasScaler : Component
 	{
