@@ -196,12 +196,15 @@ public class GameplayTests
     public void RewardedContinueFlipsTheBoardOnceAndDeclineEndsTheGame()
     {
         string dir = Save(null, Crowded, 300, "1", "111|111|111", null);
-        string watched = Play(dir, "wait 2", Drag(0, 4, 1), "wait 1", "screen", "click CloseAdButton", "click WatchButton", "wait 10", "screen");
+        string watched = Play(dir, "wait 2", Drag(0, 4, 1), "wait 1", "screen", "click CloseAdButton", "click WatchButton", "click CloseAdButton", "click BackButton", "wait 10", "screen");
         Assert.Contains("rewarded_funnel score=301", watched);
         Assert.Contains("WatchButton", watched.Split("> screen")[1]);
         Assert.Equal(64 - 33, Filled(Boards(watched)[1]));
         Assert.Equal(3, Pieces(Boards(watched)[1]));
         Assert.DoesNotContain("endgame", watched);
+        // Back can't cut the flip short; it comes back when the flip ends.
+        Assert.Contains("? click BackButton", watched);
+        Assert.Contains("BackButton (0, 0) button", watched.Split("> screen")[2]);
 
         string again = Play(Save(dir, Crowded, 300, "1", "111|111|111", null), "wait 2", Drag(0, 4, 1), "wait 8", "screen");
         Assert.Contains("[Analytics] rewarded_endgame score=301", again);

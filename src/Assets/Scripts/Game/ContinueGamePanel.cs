@@ -8,7 +8,8 @@ namespace Assets.Scripts.Game
 {
     /// <summary>
     /// Offers one continue after a rewarded video when no piece fits. It hides itself when the
-    /// board's game ends, which is also what declining does.
+    /// board's game ends, which is also what declining does. While the board flips after a watched
+    /// video, the game screen's Back and Pause are away, so nothing cuts the flip short.
     /// </summary>
     public class ContinueGamePanel : MonoBehaviour, Subscriber
     {
@@ -16,11 +17,13 @@ namespace Assets.Scripts.Game
 
         private Board _board;
         private GameObject _panel;
+        private GameObject[] _controls;
 
         void Awake()
         {
             Instance = this;
             _panel = transform.Find("ContinuePanel").gameObject;
+            _controls = new[] { transform.Find("Game/BackButton").gameObject, transform.Find("Game/PauseButton").gameObject };
             _panel.transform.Find("WatchButton").GetComponent<Button>().onClick.AddListener(Watch);
             _panel.transform.Find("NoThanksButton").GetComponent<Button>().onClick.AddListener(() => _board.GameOver(false, true, false));
         }
@@ -29,6 +32,7 @@ namespace Assets.Scripts.Game
         {
             _board = board;
             bus.Subscribe(Topic.GameOver, this);
+            bus.Subscribe(Topic.GameContinue, this);
         }
 
         public void Show()
@@ -39,6 +43,15 @@ namespace Assets.Scripts.Game
         public void OnEvent(Event e)
         {
             _panel.SetActive(false);
+            SetControlsActive(true);
+        }
+
+        private void SetControlsActive(bool active)
+        {
+            foreach (GameObject control in _controls)
+            {
+                control.SetActive(active);
+            }
         }
 
         /// <summary>
@@ -51,6 +64,7 @@ namespace Assets.Scripts.Game
                 if (rewarded)
                 {
                     _panel.SetActive(false);
+                    SetControlsActive(false);
                     _board.ContinueAfterRv();
                     _board.durationManager.ContinueGameDuration();
                 }
