@@ -150,7 +150,7 @@ public class GameplayTests
     [Fact]
     public void RestartFromThePauseMenuStartsAFreshBoard()
     {
-        string output = Play(null, "click MenuPlayButton", Drag(1, 3.5f, 3.5f), "wait 1", "click PauseButton", "click RestartButton", "wait 8", "screen");
+        string output = Play(null, "click MenuPlayButton", Drag(1, 3.5f, 3.5f), "wait 1", "click PauseButton", "click RestartButton", "click RestartButton", "wait 8", "screen");
         Assert.Matches(@"\[Analytics\] restart score=[1-9]", output);
         Assert.Equal(2, Regex.Matches(output, "start type=newg").Count);
         Assert.Equal(0, Filled(Boards(output)[0]));

@@ -48,9 +48,11 @@ namespace Assets.Scripts.Game
                 ClosePauseMenu();
                 Show(_game);
             });
+            // The pause menu goes at once, so a second press can't start another board.
             OnClick("PauseMenu/RestartButton", () =>
             {
                 ClosePauseMenu();
+                _pauseMenu.SetActive(false);
                 Play(true);
             });
             OnClick("PauseMenu/PauseHomeButton", Leave);
