@@ -181,7 +181,12 @@ public class GameplayTests
     [Fact]
     public void DurationCountsPlayTimeOnly()
     {
-        string output = Play(null, "click MenuPlayButton", "wait 2", "pause", "wait 10", "resume", "wait 2", "click BackButton");
+        // A game left paused when the app was killed, with no save to resume, leaves its total behind.
+        string dir = TestWorld.NewDataDir();
+        TestWorld.Services(dir);
+        GameServices.GetDB().SetLong("GameDuration", 100000);
+        GameServices.Destroy();
+        string output = Play(dir, "click MenuPlayButton", "wait 2", "pause", "wait 10", "resume", "wait 2", "click BackButton");
         Assert.Matches(@"backtomenu score=0 duration=4(\.\d)? ", output);
     }
 

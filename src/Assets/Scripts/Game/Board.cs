@@ -848,7 +848,7 @@ namespace Assets.Scripts.Game
 
 			for (int i = 0; i < gridBlocks.Length; i++)
 			{
-				for (int j = 0; j < gridBlocks.Length; j++)
+				for (int j = 0; j < gridBlocks[i].Length; j++)
 				{
 					GridBlock block = gridBlocks [i][j];
 

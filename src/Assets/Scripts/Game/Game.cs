@@ -269,6 +269,8 @@ namespace Assets.Scripts.Game
         void OnDestroy()
         {
             UIBridge.RemoveListener(UIEvent.PlayClicked, OnPlayClicked);
+            UIBridge.RemoveListener(UIEvent.UIEnableChanged, OnUiEnableChange);
+            UIBridge.RemoveListener(UIEvent.EndGame, OnUserEndGame);
         }
 
 		private void OnPlayClicked(string iEventType, Dictionary<string, object> parameters)

@@ -36,6 +36,12 @@ namespace Assets.Scripts.Game
                 return;
             }
 
+            // A new game starts from no time, whatever total an abandoned game left stored.
+            if (this.isNewGame)
+            {
+                SetTotalGameDuration(0);
+            }
+
             // A resumed game whose last saved state was RUNNING was cut off without pausing; the
             // time from its start to last activity is added. Example: start 1000, last activity
             // 61000, stored total 5000 gives 65000 ms.
