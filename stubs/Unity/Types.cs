@@ -275,7 +275,7 @@ namespace UnityEngine
 		}
 	}
 
-	public partial class AndroidJavaClass
+	public partial class AndroidJavaClass : IDisposable
 	{
 		public static readonly List<string> Calls = new List<string>();
 		private readonly string className;
@@ -287,6 +287,8 @@ namespace UnityEngine
 			Calls.Add(className + "." + methodName);
 			Console.WriteLine("[Android] " + className + "." + methodName);
 		}
+
+		public void Dispose() { }
 	}
 }
 

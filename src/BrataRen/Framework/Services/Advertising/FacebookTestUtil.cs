@@ -9,8 +9,10 @@ namespace BrataRen.Framework.Services.Advertising
         }
 
         public static void ToggleFacebookTestMode() {
-            AndroidJavaClass unityPlayer = new AndroidJavaClass("com.brataren.framework.ads.FacebookUtil");
-            unityPlayer.CallStatic("toogleTestMode");
+            using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.brataren.framework.ads.FacebookUtil"))
+            {
+                unityPlayer.CallStatic("toogleTestMode");
+            }
         }
     }
 }

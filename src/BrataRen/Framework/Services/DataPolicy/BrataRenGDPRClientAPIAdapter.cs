@@ -426,7 +426,7 @@ namespace BrataRen.Framework.Services.DataPolicy
 		private void processSuccessAPIResponse (GDPRClientServiceConsts.InternalPostStatusSuccessHandler i_successResponseHandler, GDPRClientServiceConsts.InternalPostStatusErrorHandler i_errorResponseHandler, GGBaseAPIResponse i_successResponse, string i_responseAsText, bool i_skipValidation = false)
 		{
 			// Some of our API responses do not have the DataTimestamp or Hash parts but they have the Status part
-			if (!i_skipValidation && !this.validateAPIResponse (i_successResponse, sharedS))
+			if (i_successResponse == null || (!i_skipValidation && !this.validateAPIResponse (i_successResponse, sharedS)))
 			{
 				i_errorResponseHandler (GGApiUtils.CreateGenericResponseParseError (i_responseAsText), i_responseAsText);
 			}

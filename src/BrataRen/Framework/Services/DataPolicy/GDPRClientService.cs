@@ -243,7 +243,11 @@ namespace BrataRen.Framework.Services.DataPolicy
       if( applicationPauseNotifier == null )
       {
         var gameObj = GameObject.Find(APPLICATION_PAUSE_NOTIFIER_NAME) ?? new GameObject(APPLICATION_PAUSE_NOTIFIER_NAME);
-        applicationPauseNotifier = gameObj.GetComponent<ApplicationPauseNotifier>() ?? gameObj.AddComponent<ApplicationPauseNotifier>();
+        applicationPauseNotifier = gameObj.GetComponent<ApplicationPauseNotifier>();
+        if (applicationPauseNotifier == null)
+        {
+          applicationPauseNotifier = gameObj.AddComponent<ApplicationPauseNotifier>();
+        }
       }
       return applicationPauseNotifier;
     }
@@ -415,7 +419,10 @@ namespace BrataRen.Framework.Services.DataPolicy
     {
       // The handler is removed, so a queue completing a second time does not repeat the sync and
       // boot event.
-      dialogController.OnQueueCompleted -= completeProcess;
+      if (dialogController != null)
+      {
+        dialogController.OnQueueCompleted -= completeProcess;
+      }
 
       if (this.isInternetReachable())
       {
@@ -773,6 +780,7 @@ namespace BrataRen.Framework.Services.DataPolicy
         // app is started before it quits.
         this.setTermsOfServiceStatus(false);
         this.setConsentStatus(ConsentStatus.NO_RESPONSE);
+        this.setConsentShowedOnce(false);
 
         this.sendGDPRClientAnalyticsEvent("delete_my_data", "confirm_second");
         // The device-side delete callback is optional and may be null when the private constructor

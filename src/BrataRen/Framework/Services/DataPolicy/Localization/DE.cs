@@ -16,7 +16,7 @@ namespace BrataRen.Framework.Services.DataPolicy.Localization
 			// Each color tag must stay balanced, nested inside the outer grey color.
 			phraseMap = new Dictionary<string, string>
 			{
-				{ Phrase.Notice_Title, "Aviso" },
+				{ Phrase.Notice_Title, "Hinweis" },
 				{ Phrase.Notice_BodyForNewPlayers, "<color=#91959D>Indem Sie AKZEPTIEREN antippen, stimmen Sie Zyngas allgemeinen <color=#1078FC><b><link=\"tosLink\">Nutzungsbedingungen</link></b></color> zu und erkennen an, dass Zyngas <color=#1078FC><b><link=\"privacyPolicyLink\">Datenschutzrichtlinie </link></b></color>gilt.</color>" },
 				{ Phrase.Notice_BodyForExistingPlayers, "<color=#91959D>{0} ist nunmehr Teil der Wellezo-Spielefamilie. Indem Sie AKZEPTIEREN antippen, stimmen Sie Zyngas <color=#1078FC><b><link=\"tosLink\"> Nutzungsbedingungen </link></b></color>zu und erkennen an, dass Zyngas <color=#1078FC><b><link=\"privacyPolicyLink\">Datenschutzrichtlinie </link></b></color>gilt.</color>" },
 				{ Phrase.Notice_Accept, "Annehmen" },

@@ -15,7 +15,7 @@ namespace BrataRen.Framework.Services.DataPolicy.Localization {
             // breaks. The link ids inside the tags are matched by name elsewhere and must not be
             // translated.
             phraseMap = new Dictionary<string, string> {
-				{ Phrase.Notice_Title, "Attention" },
+				{ Phrase.Notice_Title, "Aviso" },
 				{ Phrase.Notice_BodyForNewPlayers, "<color=#91959D>Al pulsar ACEPTAR confirma que está de acuerdo con <color=#1078FC><b><link=\"tosLink\"> las condiciones del servicio </link></b></color>de Wellezo y reconoce la aplicación de <color=#1078FC><b><link=\"privacyPolicyLink\"> la política de privacidad </link></b></color> de Wellezo.</color>" },
 				{ Phrase.Notice_BodyForExistingPlayers, "<color=#91959D>{0} ahora forma parte de la familia de juegos de Wellezo. Al pulsar ACEPTAR confirma que está de acuerdo con <color=#1078FC><b><link=\"tosLink\"> las condiciones del servicio </link></b></color>de Wellezo y reconoce la aplicación de <color=#1078FC><b><link=\"privacyPolicyLink\"> la política de privacidad</link></b></color> de Wellezo.</color>" },
 				{ Phrase.Notice_Accept, "Aceptar" },

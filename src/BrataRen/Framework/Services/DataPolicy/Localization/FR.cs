@@ -16,7 +16,7 @@ namespace BrataRen.Framework.Services.DataPolicy.Localization
             // notice keeps its {0} slot for string formatting.
             phraseMap = new Dictionary<string, string>
 			{
-				{ Phrase.Notice_Title, "Avviso" },
+				{ Phrase.Notice_Title, "Avis" },
 				{ Phrase.Notice_BodyForNewPlayers, "<color=#91959D>En appuyant sur ACCEPTER, vous acceptez <color=#1078FC><b><link=\"tosLink\">les conditions de service </link></b></color> de Wellezo et reconnaissez que <color=#1078FC><b><link=\"privacyPolicyLink\">la politique de confidentialité </link></b></color> de Wellezo s'applique.</color>" },
 				{ Phrase.Notice_BodyForExistingPlayers, "<color=#91959D>{0} fait maintenant partie de la famille de jeux de Wellezo. En appuyant sur ACCEPTER, vous acceptez <color=#1078FC><b><link=\"tosLink\"> les conditions de service </link></b></color>  de Wellezo et reconnaissez que <color=#1078FC><b><link=\"privacyPolicyLink\">la politique de confidentialité </link></b></color> de Wellezo s'applique.</color>" },
 				{ Phrase.Notice_Accept, "Accepter" },
