@@ -225,6 +225,7 @@ namespace BrataRen.Framework.Services.Database
         public void SetFloat(Object key, float valueToSet, bool flush = false)
         {
             // Set it locally, then in the adapters
+            foreach (Dictionary<object, object> d in localCache.Values) d.Remove(key);
             localCache[typeof(float)][key] = valueToSet;
             foreach (IDataStoreAdapter a in adapters)
             {
@@ -246,6 +247,7 @@ namespace BrataRen.Framework.Services.Database
         public void SetLong(Object key, long valueToSet, bool flush = false)
         {
             // Set it locally, then in the adapters
+            foreach (Dictionary<object, object> d in localCache.Values) d.Remove(key);
             localCache[typeof(long)][key] = valueToSet;
             foreach (IDataStoreAdapter a in adapters)
             {
@@ -267,6 +269,7 @@ namespace BrataRen.Framework.Services.Database
         public void SetInt(Object key, int valueToSet, bool flush = false)
         {
             // Set it locally, then in the adapters
+            foreach (Dictionary<object, object> d in localCache.Values) d.Remove(key);
             localCache[typeof(int)][key] = valueToSet;
             foreach (IDataStoreAdapter a in adapters)
             {
@@ -288,6 +291,7 @@ namespace BrataRen.Framework.Services.Database
         public void SetString(Object key, string valueToSet, bool flush = false)
         {
             // Set it locally, then in the adapters
+            foreach (Dictionary<object, object> d in localCache.Values) d.Remove(key);
             localCache[typeof(string)][key] = valueToSet;
             foreach (IDataStoreAdapter a in adapters)
             {
@@ -309,6 +313,7 @@ namespace BrataRen.Framework.Services.Database
         public void SetBool(Object key, bool valueToSet, bool flush = false)
         {
             // Set it locally, then in the adapters
+            foreach (Dictionary<object, object> d in localCache.Values) d.Remove(key);
             localCache[typeof(bool)][key] = valueToSet;
             foreach (IDataStoreAdapter a in adapters)
             {
@@ -403,6 +408,7 @@ namespace BrataRen.Framework.Services.Database
             {
                 Type t = value.GetType();
                 CheckType(t);
+                foreach (Dictionary<object, object> d in localCache.Values) d.Remove(key);
                 localCache[t][key] = value;
 
                 // Broadcast to database
