@@ -360,15 +360,15 @@ namespace Assets.Scripts.Game
 			return _board != null;
 		}
 
-		private void OnUserEndGame(string iEventType, Dictionary<string, object> obj)
+		private void OnUserEndGame(string iEventType, Dictionary<string, object> iEventPayload)
 		{
 			if (!IsCurrentlyInGameMode())
 			{
 				return;
 			}
 
-			bool backPressed = obj.ContainsKey("back") ? (bool)obj["back"] : false;
-            bool gameOver = obj.ContainsKey("gameOver") ? (bool)obj["gameOver"] : false;
+			bool backPressed = iEventPayload.ContainsKey("back") ? (bool)iEventPayload["back"] : false;
+            bool gameOver = iEventPayload.ContainsKey("gameOver") ? (bool)iEventPayload["gameOver"] : false;
             EndGame(backPressed, gameOver);
 		}
 
