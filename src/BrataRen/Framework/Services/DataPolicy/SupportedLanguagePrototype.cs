@@ -46,7 +46,7 @@ namespace BrataRen.Framework.Services.DataPolicy
 		List<int> supportedLanguageValues = new List<int>();
 		foreach (SupportedLanguage language in Enum.GetValues(typeof(SupportedLanguage)))
 		{
-			supportedLanguageValues.Add((int)(SupportedLanguage)language);
+			supportedLanguageValues.Add((int)language);
 		}
 		return supportedLanguageValues.ToArray();
 	}
