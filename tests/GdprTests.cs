@@ -59,7 +59,7 @@ public class GdprTests
 	}
 
 	[Fact]
-	public void Job1_FirstStartAsksTermsAndInTheEeaConsentThenNothing()
+	public void FirstStartAsksTermsAndInTheEeaConsentThenNothing()
 	{
 		string us = Play(null, "en_US", "wait 1;screen;click PrivacyButton;click PrivacyOkButton;click MenuPlayButton;click NoticeAcceptButton;wait 1");
 		Assert.Contains("By tapping ACCEPT", us);
@@ -86,7 +86,7 @@ public class GdprTests
 	}
 
 	[Fact]
-	public void Job2_TextsFollowTheSystemLanguageAndTheApiContent()
+	public void TextsFollowTheSystemLanguageAndTheApiContent()
 	{
 		string dir = TestWorld.NewDataDir();
 		string it = Play(dir, "it_IT", "wait 1;screen", "Italian");
@@ -100,7 +100,7 @@ public class GdprTests
 	}
 
 	[Fact]
-	public void Job3_PrivacySettingsOpenTheLinksAndSyncAConsentChange()
+	public void PrivacySettingsOpenTheLinksAndSyncAConsentChange()
 	{
 		string output = Play(null, "fr_FR", "wait 1;link NoticeBody tosLink;click NoticeAcceptButton;link ConsentBody privacyPolicyLink;click ConsentAcceptButton;wait 1;" +
 			"click PrivacyButton;wait 1;click PrivacyTosButton;click PrivacyPolicyButton;screen;click PrivacyConsentToggle;screen;click PrivacyOkButton;wait 1", "French");
@@ -112,7 +112,7 @@ public class GdprTests
 	}
 
 	[Fact]
-	public void Job4_ShowMyDataMailsACodeAndVerifiesIt()
+	public void ShowMyDataMailsACodeAndVerifiesIt()
 	{
 		InProcess("en-US", () =>
 		{
@@ -167,7 +167,7 @@ public class GdprTests
 	}
 
 	[Fact]
-	public void Job5_DeleteMyDataDeletesEverythingAndQuits()
+	public void DeleteMyDataDeletesEverythingAndQuits()
 	{
 		string dir = TestWorld.NewDataDir();
 		string delete = "click PrivacyButton;wait 1;click DeleteMyDataButton;click DeleteYesButton;wait 1;click DeleteConfirmYesButton;wait 1;screen;";
@@ -184,7 +184,7 @@ public class GdprTests
 	}
 
 	[Fact]
-	public void Job6_OfflineShowsTheConnectionErrorAndBringsTheConsentBack()
+	public void OfflineShowsTheConnectionErrorAndBringsTheConsentBack()
 	{
 		string output = Play(null, "it_IT", "wait 1;click NoticeAcceptButton;net off;link ConsentBody privacyPolicyLink;wait 1;screen;click ErrorOkButton;screen;" +
 			"click ConsentAcceptButton;click PrivacyButton;screen", "Italian");
@@ -196,7 +196,7 @@ public class GdprTests
 	}
 
 	[Fact]
-	public void Job7_ALocaleChangeOnResumeOffersTheConsent()
+	public void ALocaleChangeOnResumeOffersTheConsent()
 	{
 		string output = Play(null, "en_US", "wait 1;click NoticeAcceptButton;wait 1;screen;locale de_DE;pause;resume;wait 1;screen;click ConsentAcceptButton");
 		string[] screens = output.Split("> screen").Skip(1).ToArray();
